@@ -213,7 +213,7 @@ public partial class MainWindow : Window
         bool wasReady = _ready;
         _ready = false;
         int selected = _settings.Background;
-        bool c44 = _settings.Theme == (int)ThemeId.Jalleren;
+        bool c44 = _settings.Theme == (int)ThemeId.Code44;
         ComboBgColor.Items.Clear();
         ComboBgColor.Items.Add(new ComboBoxItem { Content = L.T(c44 ? "bg.night" : "bg.dark") });      // 0
         ComboBgColor.Items.Add(new ComboBoxItem { Content = L.T(c44 ? "bg.deep" : "bg.graphite") });   // 1
@@ -279,7 +279,7 @@ public partial class MainWindow : Window
     private void Render()
     {
         var snap = _snapshot;
-        bool has = snap.Source != UsageSource.Unknown;
+        bool has = snap.Source != UsageSource.None;
 
         PanelStats.Visibility = has ? Visibility.Visible : Visibility.Collapsed;
         PanelEmpty.Visibility = has ? Visibility.Collapsed : Visibility.Visible;
@@ -348,7 +348,7 @@ public partial class MainWindow : Window
         string nextText = L.T("stats.nextUpdate", sec);
         TxtNextUpdate.Text = nextText;
 
-        if (_snapshot.Source != UsageSource.Unknown)
+        if (_snapshot.Source != UsageSource.None)
         {
             Txt5hReset.Text = FormatReset(_snapshot.SessionReset);
             TxtWeekReset.Text = FormatReset(_snapshot.WeeklyReset);
