@@ -22,7 +22,7 @@ public static class FlagFactory
             "uk" => Stripes(false, ("#0057B7", 1), ("#FFD700", 1)),
             "en" => English(),
             "zh" => Chinese(),
-            _ => new Grid { Background = Brush("#8E8E93") },
+            _ => new Grid { Background = Theme.Solid("#8E8E93") },
         };
         flag.Width = W;
         flag.Height = H;
@@ -37,7 +37,7 @@ public static class FlagFactory
         for (int i = 0; i < stripes.Length; i++)
         {
             var size = new GridLength(stripes[i].Weight, GridUnitType.Star);
-            var stripe = new Rectangle { Fill = Brush(stripes[i].Color) };
+            var stripe = new Rectangle { Fill = Theme.Solid(stripes[i].Color) };
             if (vertical)
             {
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = size });
@@ -56,33 +56,26 @@ public static class FlagFactory
     // 蓝底 + 白边红十字
     private static Grid English()
     {
-        var grid = new Grid { Background = Brush("#012169") };
-        grid.Children.Add(new Rectangle { Fill = Brush("#FFFFFF"), Height = 4 });
-        grid.Children.Add(new Rectangle { Fill = Brush("#FFFFFF"), Width = 5 });
-        grid.Children.Add(new Rectangle { Fill = Brush("#C8102E"), Height = 2 });
-        grid.Children.Add(new Rectangle { Fill = Brush("#C8102E"), Width = 2.5 });
+        var grid = new Grid { Background = Theme.Solid("#012169") };
+        grid.Children.Add(new Rectangle { Fill = Theme.Solid("#FFFFFF"), Height = 4 });
+        grid.Children.Add(new Rectangle { Fill = Theme.Solid("#FFFFFF"), Width = 5 });
+        grid.Children.Add(new Rectangle { Fill = Theme.Solid("#C8102E"), Height = 2 });
+        grid.Children.Add(new Rectangle { Fill = Theme.Solid("#C8102E"), Width = 2.5 });
         return grid;
     }
 
     // 红底 + 左上角黄色五角星
     private static Canvas Chinese()
     {
-        var star = new Polygon { Fill = Brush("#FFDE00") };
+        var star = new Polygon { Fill = Theme.Solid("#FFDE00") };
         for (int i = 0; i < 10; i++)
         {
             double r = i % 2 == 0 ? 3.2 : 1.3;
             double a = -Math.PI / 2 + i * Math.PI / 5;
             star.Points.Add(new Point(4.5 + r * Math.Cos(a), 4 + r * Math.Sin(a)));
         }
-        var canvas = new Canvas { Background = Brush("#DE2910") };
+        var canvas = new Canvas { Background = Theme.Solid("#DE2910") };
         canvas.Children.Add(star);
         return canvas;
-    }
-
-    private static SolidColorBrush Brush(string hex)
-    {
-        var brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(hex));
-        brush.Freeze();
-        return brush;
     }
 }

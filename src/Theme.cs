@@ -115,7 +115,7 @@ public static class Theme
     /// </summary>
     private static void Set(ResourceDictionary resources, string key, Brush brush) => resources[key] = brush;
 
-    private static SolidColorBrush Solid(string hex)
+    internal static SolidColorBrush Solid(string hex)
     {
         var brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(hex));
         // Freezing makes the brush immutable and usable from any thread.
