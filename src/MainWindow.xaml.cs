@@ -104,13 +104,13 @@ public partial class MainWindow : Window
 
     /// <summary>
     /// The saved top-left corner is used only if it lies at most 200 px left of and 100 px above
-    /// the origin, and at least 100 px inside the right and bottom edges. Otherwise the default
-    /// startup location applies.
+    /// the virtual screen's top-left corner, and at least 100 px inside its right and bottom
+    /// edges. Otherwise the default startup location applies.
     /// </summary>
     private static bool IsOnScreen(double left, double top) =>
-        left > -200 && top > -100 &&
-        left < SystemParameters.VirtualScreenWidth - 100 &&
-        top < SystemParameters.VirtualScreenHeight - 100;
+        left > SystemParameters.VirtualScreenLeft - 200 && top > SystemParameters.VirtualScreenTop - 100 &&
+        left < SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth - 100 &&
+        top < SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight - 100;
 
     // ------------- Локализация -------------
     private void ApplyLanguage()

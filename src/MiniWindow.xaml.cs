@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Interop;
 using System.Windows.Media;
 
 namespace ClaudeWidget;
@@ -40,7 +41,15 @@ public partial class MiniWindow : Window
     /// otherwise its footer would go beyond the bottom edge.</summary>
     private void EnsureOnScreen()
     {
+        // The work area of the monitor the window is on, not the primary one's, so a window on
+        // another monitor is not pulled over. Screen gives device pixels, turned into WPF units.
         var wa = SystemParameters.WorkArea;
+        if (PresentationSource.FromVisual(this)?.CompositionTarget is { } target)
+        {
+            var area = System.Windows.Forms.Screen.FromHandle(new WindowInteropHelper(this).Handle).WorkingArea;
+            wa = new Rect(target.TransformFromDevice.Transform(new Point(area.Left, area.Top)),
+                target.TransformFromDevice.Transform(new Point(area.Right, area.Bottom)));
+        }
         // Before the first layout the actual size is 0, and clamping then would move the window
         // for no reason.
         if (ActualHeight <= 0 || ActualWidth <= 0) return;
@@ -179,11 +188,14 @@ public partial class MiniWindow : Window
     private void RestorePosition()
     {
         // A saved spot is kept only if some of the window stays reachable. Up to 200 px left and
-        // 100 px above the origin are allowed, and it must stay at least 60/40 px short of the
-        // virtual screen's far edges.
+        // 100 px above the virtual screen's top-left corner are allowed (it is negative when a
+        // monitor sits left of or above the primary one), and it must stay at least 60/40 px
+        // short of the virtual screen's far edges.
+        double virtualLeft = SystemParameters.VirtualScreenLeft, virtualTop = SystemParameters.VirtualScreenTop;
         if (_settings.MiniLeft is double left && _settings.MiniTop is double top
-            && left > -200 && top > -100 && left < SystemParameters.VirtualScreenWidth - 60
-            && top < SystemParameters.VirtualScreenHeight - 40)
+            && left > virtualLeft - 200 && top > virtualTop - 100
+            && left < virtualLeft + SystemParameters.VirtualScreenWidth - 60
+            && top < virtualTop + SystemParameters.VirtualScreenHeight - 40)
         {
             WindowStartupLocation = WindowStartupLocation.Manual;
             Left = left;
