@@ -22,7 +22,7 @@ namespace ClaudeWidget
         {
             InitializeComponent();
 
-            LblVersion.Text = "v1.026.12";
+            LblVersion.Text = "v" + AppVersion.Display;
             // Cards must exist before Apply runs, because Apply highlights them through _cards.
             BuildCards();
             // A saved language is used only if it is still supported; otherwise the system

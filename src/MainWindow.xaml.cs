@@ -122,7 +122,7 @@ public partial class MainWindow : Window
         _ready = false;
 
         LblAppTitle.Text = L.T("app.title");
-        LblVersion.Text = "v1.026.12";
+        LblVersion.Text = "v" + AppVersion.Display;
         LblFooter.Text = L.T("footer");
         LblPlanCaption.Text = L.T("stats.plan");
         LblContext.Text = L.T("stats.context");
