@@ -71,11 +71,11 @@ public partial class MiniWindow : Window
     {
         Rows.Children.Clear();
         _updaters.Clear();
-        bool anyFormat = _settings.MiniSession || _settings.MiniWeekly
-                       || _settings.MiniScoped || _settings.MiniContext || _settings.MiniTokens;
+        bool anyRow = _settings.MiniSession || _settings.MiniWeekly
+                    || _settings.MiniScoped || _settings.MiniContext || _settings.MiniTokens;
         // With every row switched off, the session bar is still shown, so the window never shows
         // only the footer.
-        if (!anyFormat)
+        if (!anyRow)
             AddLimit(L.T("stats.5h"), s => (s.SessionPct, s.SessionExpired));
         if (_settings.MiniSession)
             AddLimit(L.T("stats.5h"), s => (s.SessionPct, s.SessionExpired));
